@@ -15,12 +15,8 @@ using VALRELIO.Runtime.Biz.Service;
 using VALRELIO.Runtime.Common.Context;
 using VALRELIO.Runtime.Biz.Core;
 using VALRELIO.Runtime.Common;
-using VALRELIO.Runtime.Common.Helper;
 using VALRELIO.Runtime.Metadata.Expression;
-using VALRELIO.Runtime.Metadata.Registry;
 using VALRELIO.Runtime.Metadata.Model;
-using VALRELIO.Runtime.Metadata.Utilities;
-using VALRELIO.Runtime.Core.DataAccess;
 using System.Xml.Serialization;
 using VALRELIO.Runtime.Metadata.Engine.Interface;
 
@@ -124,7 +120,7 @@ namespace VALRELIO.Auth.ScriptFunctions
         }
 
         // Returns on the first match, so an empty array gives false. A null element throws.
-        [Script("IN")]
+        [Script("In")]
         public static bool In(object value, Array array)
         {
             for (int i = 0; i < array.Length; i++)

@@ -8,7 +8,6 @@ using VALRELIO.Runtime.Biz.Service;
 using VALRELIO.Runtime.Common.Context;
 
 using VALRELIO.Runtime.Scripts;
-using VALRELIO.Runtime.Metadata.Query;
 using VALRELIO.Runtime.Biz.Core;
 using VALRELIO.Runtime.Biz.Scripts;
 using VALRELIO.Runtime.Metadata.Engine.Interface;

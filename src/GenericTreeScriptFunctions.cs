@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using VALRELIO.Runtime.Scripts;
 using VALRELIO.Runtime.Metadata.Model.Entity;
 using VALRELIO.Runtime.Metadata.Engine;
-using VALRELIO.Runtime.Biz.Scripts.Hosting;
 using VALRELIO.Runtime.Biz.Service;
 using VALRELIO.Runtime.Biz.Query;
 using VALRELIO.Runtime.Metadata.Model;
