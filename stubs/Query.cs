@@ -79,11 +79,11 @@ namespace VALRELIO.Runtime.Biz.Query
 
         private static string Format(object value)
         {
-            if (value is string || value is DateTime)
+            if (value is DateTime date)
             {
-                return string.Format(CultureInfo.InvariantCulture, "'{0:yyyy-MM-dd HH:mm:ss}'", value);
+                return "'" + date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
             }
-            return Convert.ToString(value, CultureInfo.InvariantCulture);
+            return value is string ? "'" + value + "'" : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         public override string ToString()

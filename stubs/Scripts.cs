@@ -134,7 +134,11 @@ namespace VALRELIO.Runtime.Scripts.Hosting
                 foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Static))
                 {
                     string name = method.GetCustomAttribute<ScriptAttribute>()?.Name ?? method.GetCustomAttribute<ScriptDescriptionAttribute>()?.Name;
-                    foreach (string engine in name == null ? new string[0] : attribute.Engines.DefaultIfEmpty(""))
+                    if (name == null)
+                    {
+                        continue;
+                    }
+                    foreach (string engine in attribute.Engines.DefaultIfEmpty(""))
                     {
                         functions[engine + "|" + name] = method;
                     }
