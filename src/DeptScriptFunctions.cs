@@ -50,9 +50,13 @@ namespace VALRELIO.Auth.ScriptFunctions
             if (!string.IsNullOrEmpty(orgUnitId) && !string.IsNullOrEmpty(orgUnitType))
             {
                 Dictionary<string, string> deptIds = OrgUtils.GetCurrentUserLevelXDept(long.Parse(orgUnitId), int.Parse(orgUnitType), -1);
-                foreach (string deptId in deptIds.Keys)
+                // If the lookup returns null, the filter stays null.
+                if (deptIds != null)
                 {
-                    filter |= Filter.Equal("$.DeptId", deptId);
+                    foreach (string deptId in deptIds.Keys)
+                    {
+                        filter |= Filter.Equal("$.DeptId", deptId);
+                    }
                 }
             }
             PartialFilter pf = new PartialFilter(filter);
