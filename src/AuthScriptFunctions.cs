@@ -72,10 +72,7 @@ namespace VALRELIO.Auth.ScriptFunctions
 
             // This cast assumes the script returns a bool; any other result throws
             // InvalidCastException.
-            bool returnValue = (bool)engine.Run(context, script);
-
-
-            return returnValue;
+            return (bool)engine.Run(context, script);
         }
 
         private static string GetOperatorString(AuthConditionRelation op)
@@ -148,7 +145,7 @@ namespace VALRELIO.Auth.ScriptFunctions
             IComparable itemValue = (IComparable)value;
             object minValue = array[0];
             object maxValue = array[1];
-            if (itemValue.CompareTo(array.GetValue(0)) >= 0 && itemValue.CompareTo(array.GetValue(1)) <= 0)
+            if (itemValue.CompareTo(minValue) >= 0 && itemValue.CompareTo(maxValue) <= 0)
             {
                 return true;
             }

@@ -44,9 +44,7 @@ namespace VALRELIO.Auth.ScriptFunctions
         [return: ScriptReturnType("VALRELIO.Org.Dept", null)]
         public static PartialFilter CurrentDept(string orgUnitId, string orgUnitType)
         {
-            DateTime dt = DateTime.Now;
             Filter filter = null;
-            IDeptService deptService = ServiceFactory.GetService<IDeptService>();
             if (!string.IsNullOrEmpty(orgUnitId) && !string.IsNullOrEmpty(orgUnitType))
             {
                 Dictionary<string, string> deptIds = OrgUtils.GetCurrentUserLevelXDept(long.Parse(orgUnitId), int.Parse(orgUnitType), -1);
@@ -114,8 +112,7 @@ namespace VALRELIO.Auth.ScriptFunctions
             IUserService userService = ServiceFactory.GetService<IUserService>();
             SessionContext context = DataContextManager.SessionContext;
             User user = userService.GetUserByUserId(long.Parse(context.UserID));
-            Dept currentDept = user.Dept;
-            return currentDept;
+            return user.Dept;
         }
     }
 

@@ -31,9 +31,6 @@ namespace VALRELIO.Auth.ScriptFunctions
             List<string> propertyList = new List<string>();
             string[] idArr = idStr.Split(',');
             string[] fullCodeArr = fullCodeStr.Split(',');
-            // Ids are parsed with long.Parse, so an empty or non-numeric entry in idStr throws a
-            // FormatException.
-            long[] keys = new long[idArr.Length];
 
             IPersistentEntityInfo persistentEntity = MetadataEngineFactory.Engine.GetObject<IPersistentEntityInfo>(metadataName);
 
@@ -42,7 +39,8 @@ namespace VALRELIO.Auth.ScriptFunctions
             bool withChildren = (includeState & 2) != 0;
             for (int i = 0; i < idArr.Length; i++)
             {
-
+                // Ids are parsed with long.Parse, so an empty or non-numeric entry in idStr throws a
+                // FormatException.
                 long self = long.Parse(idArr[i]);
                 if (withSelf)
                 {
@@ -50,7 +48,6 @@ namespace VALRELIO.Auth.ScriptFunctions
                     gFilter.AddFilter(Filter.Equal(eKey, self));
                     propertyList.Add(eKey);
                 }
-                keys[i] = self;
             }
 
             IPersistentEntityInfo baseTree = MetadataEngineFactory.Engine.GetObject<IPersistentEntityInfo>("VALRELIO.Runtime.Metadata.BaseTree");

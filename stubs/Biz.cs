@@ -51,8 +51,7 @@ namespace VALRELIO.Runtime.Biz.Service
 
         private static readonly Dictionary<Type, object> services = new Dictionary<Type, object>
         {
-            { typeof(IUserService), new UserService() },
-            { typeof(IDeptService), new DeptService() }
+            { typeof(IUserService), new UserService() }
         };
 
         public static T GetService<T>()

@@ -71,20 +71,12 @@ namespace VALRELIO.Org.Services
         User GetUserByUserId(long userId);
     }
 
-    public interface IDeptService
-    {
-    }
-
     public class UserService : IUserService
     {
         public User GetUserByUserId(long userId)
         {
             return (User)((IQueryService)ServiceFactory.GetService(User.EntityName)).GetEntity(KeyCriteria.FromValue(userId));
         }
-    }
-
-    public class DeptService : IDeptService
-    {
     }
 
     public static class OrgUtils
