@@ -72,7 +72,7 @@ namespace VALRELIO.Auth.ScriptFunctions
             string deptIds = null;
             if (!string.IsNullOrEmpty(orgUnitId) && !string.IsNullOrEmpty(orgUnitType))
             {
-                Dictionary<string, string> depts = OrgUtils.GetCurrentUserLevelXDept(long.Parse(orgUnitId), int.Parse(orgUnitType), (long)level);
+                Dictionary<string, string> depts = OrgUtils.GetCurrentUserLevelXDept(long.Parse(orgUnitId), int.Parse(orgUnitType), level);
                 // If the lookup returns null, the filter, codes and ids all stay null.
                 if (depts != null)
                 {
